@@ -84,7 +84,8 @@ namespace RhythmRemote
         protected override void Initialize()
         {
             // The string is the connection key; a client must supply the same key to connect.
-            server = new NetManager(listener, "test");
+            server = new NetManager(listener);
+            listener.ConnectionRequestEvent += request => request.AcceptIfKey("test");
             server.Start(9050 /* port */);
             server.UpdateTime = 1;
             listener.PeerConnectedEvent += peer =>
@@ -92,7 +93,7 @@ namespace RhythmRemote
                 NetDataWriter w = new NetDataWriter();
                 to_screen = "Connected!";
                 // An empty message is sent on connect, acting as an acknowledgement to the game.
-                peer.Send(w ,SendOptions.Sequenced);
+                peer.Send(w ,DeliveryMethod.Sequenced);
             };
             
 
@@ -118,7 +119,7 @@ namespace RhythmRemote
             base.Initialize();
         }
 
-        private void Listener_NetworkReceiveEvent(NetPeer peer, NetDataReader reader)
+        private void Listener_NetworkReceiveEvent(NetPeer peer, NetPacketReader reader, byte channel, DeliveryMethod deliveryMethod)
         {
             // Messages are "key,value"; anything with no comma is ignored.
             var str = reader.GetString().Split(',');

@@ -75,7 +75,7 @@ namespace RhythmRemote
         /// Unknown keys are ignored. The message is handled on the sender thread, inside
         /// PollEvents.
         /// </summary>
-        private void Listener_NetworkReceiveEvent(NetPeer peer, NetDataReader reader)
+        private void Listener_NetworkReceiveEvent(NetPeer peer, NetPacketReader reader, byte channel, DeliveryMethod deliveryMethod)
         {
             string[] s = reader.GetString().Split(',');
             if(s[0]=="rate")
@@ -110,14 +110,15 @@ namespace RhythmRemote
         protected override void Initialize()
         {
             // Clients must connect with this same key string, on port 9050.
-            server = new NetManager(listener,"test");
+            server = new NetManager(listener);
+            listener.ConnectionRequestEvent += request => request.AcceptIfKey("test");
             server.Start(9050);
             server.UpdateTime = 1;
 
             listener.PeerConnectedEvent += peer =>
             {
                 NetDataWriter writer = new NetDataWriter();
-                peer.Send(writer, SendOptions.Sequenced);
+                peer.Send(writer, DeliveryMethod.Sequenced);
             };
 
             listener.NetworkReceiveEvent += Listener_NetworkReceiveEvent;
@@ -336,7 +337,7 @@ namespace RhythmRemote
                             {
                                 NetDataWriter writer = new NetDataWriter();
                                 writer.Put(bytes);
-                                server.SendToAll(writer, SendOptions.Unreliable);
+                                server.SendToAll(writer, DeliveryMethod.Unreliable);
                             }
                         }
 
