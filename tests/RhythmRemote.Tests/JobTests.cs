@@ -23,32 +23,32 @@ namespace RhythmRemote.Tests
         {
             using var phone = new Phone();
             phone.Tap(1);
+            using var client = new Client();
+            client.WaitFor();
             using (var stranger = new Client("another key"))
             {
                 Phone.Until(() => stranger.State == ConnectionState.Disconnected, "the refusal");
             }
-            using var client = new Client();
-            client.WaitFor();
             // Mode 0: the top half is z.
             Phone.Until(() => Phone.Colors(640, 362).Contains(White), "the mode 0 border");
-            Phone.Xdotool("mousemove 640 100 mousedown 1");
-            client.WaitFor(128, 0);
-            Phone.Xdotool("mouseup 1");
+            Touch(client, 640, 100, 128, 0);
             client.WaitFor(0, 0);
-
             client.Send("mode,3");
-            Phone.Xdotool("mousemove 640 450 mousedown 1");
-            client.WaitFor(32, 0);
-            Phone.Xdotool("mouseup 1");
-
+            Touch(client, 640, 450, 32, 0);
             client.Send("mode,2");
-            Phone.Xdotool("mousemove 1200 60 mousedown 1");
-            client.WaitFor(8, 0);
-            Phone.Xdotool("mouseup 1");
-            Phone.Xdotool("mousemove 100 600 mousedown 1");
-            client.WaitFor(0, 64);
-            Phone.Xdotool("mouseup 1");
+            Touch(client, 1200, 60, 8, 0);
+            Touch(client, 100, 600, 0, 64);
             Assert.Contains(White, Phone.Colors(1280 / 8 * 2 + 2, 600));
+        }
+
+        /// <summary>
+        /// Holds a finger at (x, y) until the client gets the buttons expected there.
+        /// </summary>
+        static void Touch(Client client, int x, int y, params byte[] expected)
+        {
+            Phone.Xdotool($"mousemove {x} {y} mousedown 1");
+            client.WaitFor(expected);
+            Phone.Xdotool("mouseup 1");
         }
 
         [Fact]
