@@ -50,12 +50,12 @@ namespace RhythmRemote.Tests
             Process.WaitForExit();
         }
 
-        public static void Until(Func<bool> condition, string what, int seconds = 10)
+        public static void Until(Func<bool> condition, string what)
         {
             var watch = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(watch.Elapsed.TotalSeconds < seconds, "waited for " + what);
+                Assert.True(watch.Elapsed.TotalSeconds < 10, "waited for " + what);
                 Thread.Sleep(20);
             }
         }
