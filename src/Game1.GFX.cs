@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading;
 using System.Timers;
 using Android.Content;
@@ -143,7 +144,7 @@ namespace RhythmRemote
                 try
                 {
                     // A malformed threshold leaves the previous value in place.
-                    ppthresh = float.Parse(str[1]);
+                    ppthresh = float.Parse(str[1], CultureInfo.InvariantCulture);
                 }
                 catch { }
                 
@@ -153,7 +154,7 @@ namespace RhythmRemote
             {
                 try
                 {
-                    ppthresh2 = float.Parse(str[1]);
+                    ppthresh2 = float.Parse(str[1], CultureInfo.InvariantCulture);
                 }
                 catch { }
 
@@ -163,7 +164,7 @@ namespace RhythmRemote
             {
                 try
                 {
-                    ppthresh3 = float.Parse(str[1]);
+                    ppthresh3 = float.Parse(str[1], CultureInfo.InvariantCulture);
                 }
                 catch { }
 
@@ -178,7 +179,7 @@ namespace RhythmRemote
                 var split_data = str[1].Split('p');
                 try
                 {
-                    pp = float.Parse(split_data[0]);
+                    pp = float.Parse(split_data[0], CultureInfo.InvariantCulture);
                 }
                 catch { }
             }

@@ -80,7 +80,13 @@ namespace RhythmRemote
             string[] s = reader.GetString().Split(',');
             if(s[0]=="rate")
             {
-                ts = new TimeSpan(Int32.Parse(s[1]));
+                int ticks;
+                // Negative or non-numeric rates are rejected so Thread.Sleep never gets a negative
+                // span.
+                if (int.TryParse(s[1], out ticks) && ticks >= 0)
+                {
+                    ts = new TimeSpan(ticks);
+                }
             }
 
             if (s[0] == "mode")

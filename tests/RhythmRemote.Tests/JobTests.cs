@@ -75,7 +75,8 @@ namespace RhythmRemote.Tests
         [Fact]
         public void Display_ShowsTheStatusTheScoreAndItsBackground()
         {
-            using var phone = new Phone();
+            // The phone writes decimals with a comma; the PC program's scores have a dot.
+            using var phone = new Phone("de_DE.UTF-8");
             phone.Tap(2);
             // "Not Connected!" reaches past x = 450, "Connected!" does not.
             Phone.Until(() => Phone.Colors(450, 60, 110, 60).Contains(White), "Not Connected!");
@@ -90,6 +91,7 @@ namespace RhythmRemote.Tests
             Phone.Until(() => Phone.Colors(640, 500).Contains("#006400"), "DarkGreen");
             client.Send("pp2,abc");
             client.Send("pp2");
+            client.Send("pp,55.5");
             client.Send("d,60pp");
             Phone.Until(() => Phone.Colors(640, 500).Contains("#808080"), "Gray");
         }

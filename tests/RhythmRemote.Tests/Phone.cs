@@ -21,13 +21,14 @@ namespace RhythmRemote.Tests
         public readonly Process Process;
         readonly List<string> lines = new List<string>();
 
-        public Phone()
+        public Phone(string language = "C.UTF-8")
         {
             var src = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "src");
             Process = Process.Start(new ProcessStartInfo("dotnet", "run --no-build --project " + src)
             {
                 RedirectStandardInput = true,
-                RedirectStandardOutput = true
+                RedirectStandardOutput = true,
+                Environment = { ["LANG"] = language }
             });
             Process.OutputDataReceived += (sender, e) => { lock (lines) { lines.Add(e.Data); } };
             Process.BeginOutputReadLine();
