@@ -24,7 +24,7 @@ namespace RhythmRemote
     Android.Manifest.Permission.ReadExternalStorage,
     Android.Manifest.Permission.WriteExternalStorage
 };
-        private const int RequestLocationId = 0;
+        private const int RequestStorageId = 0;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -44,7 +44,7 @@ namespace RhythmRemote
                 ActivityCompat.RequestPermissions(this, new string[]
                 {
                Android.Manifest.Permission.WriteExternalStorage
-                }, RequestLocationId);
+                }, RequestStorageId);
 
             }
         }
