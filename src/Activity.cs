@@ -38,7 +38,7 @@ namespace RhythmRemote
             LoadApplication(new RhythmRemote.App());
             // Runtime permission prompts only exist from API 23; older versions grant manifest
             // permissions at install.
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 // Only WriteExternalStorage is requested here; the perms array is not passed.
                 ActivityCompat.RequestPermissions(this, new string[]
