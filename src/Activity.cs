@@ -73,7 +73,6 @@ namespace RhythmRemote
             // that view.
             var g = new Game1();
             SetContentView((View)g.Services.GetService(typeof(View)));
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
             var view = this.Window.DecorView;
             // Flags are ORed onto the current visibility so existing bits are kept;
             // ImmersiveSticky keeps the bars hidden after a swipe.
@@ -112,7 +111,6 @@ namespace RhythmRemote
 
             var g = new Game2();
             SetContentView((View)g.Services.GetService(typeof(View)));
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
             var view = this.Window.DecorView;
             var uiOptions = (int)view.SystemUiVisibility;
             uiOptions |= (int)SystemUiFlags.LowProfile;
