@@ -397,8 +397,8 @@ namespace RhythmRemote
             {
                 // Horizontal lines sit at sixths on the right and quarters in the middle, matching
                 // the touch bands set in the sampling loop.
-                int button_width = GraphicsDevice.Viewport.Height / 6;
-                int button_width_w = GraphicsDevice.Viewport.Height / 4;
+                int row_height = GraphicsDevice.Viewport.Height / 6;
+                int band_height = GraphicsDevice.Viewport.Height / 4;
                 int gap = GraphicsDevice.Viewport.Width / 8;
 
                 // The vertical lines at gap*2 and gap*6 match the column bounds Width/8*2 and
@@ -407,24 +407,24 @@ namespace RhythmRemote
 
                 spriteBatch.Draw(texture, new Rectangle(gap * 6, 0, 10, GraphicsDevice.Viewport.Height), Color.White);
                 spriteBatch.Draw(texture, new Rectangle(gap * 8, 0, 10, GraphicsDevice.Viewport.Height), Color.White);
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 2, button_width, gap * 2, 10), Color.White);
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 2, button_width*2, gap * 2, 10), Color.White);
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 2, button_width * 4, gap * 2, 10), Color.White);
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 2, button_width * 5, gap * 2, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 2, row_height, gap * 2, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 2, row_height*2, gap * 2, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 2, row_height * 4, gap * 2, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 2, row_height * 5, gap * 2, 10), Color.White);
 
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 3-gap * 3, button_width_w, gap * 4, 10), Color.White);
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 3 - gap * 3, button_width_w * 2, gap * 4, 10), Color.White);
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 3 - gap * 3, button_width_w * 3, gap * 4, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 3-gap * 3, band_height, gap * 4, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 3 - gap * 3, band_height * 2, gap * 4, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 3 - gap * 3, band_height * 3, gap * 4, 10), Color.White);
             }
             else if (mode == 3)
             {
-                int button_width_w = GraphicsDevice.Viewport.Height / 4;
+                int band_height = GraphicsDevice.Viewport.Height / 4;
                 int gap = GraphicsDevice.Viewport.Width / 8;
 
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 8, button_width_w, gap*8, 10), Color.White);
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 8, button_width_w*2, gap*8, 10), Color.White);
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 8, button_width_w*3, gap*8, 10), Color.White);
-                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 8, button_width_w*4, gap*8, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 8, band_height, gap*8, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 8, band_height*2, gap*8, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 8, band_height*3, gap*8, 10), Color.White);
+                spriteBatch.Draw(texture, new Rectangle(GraphicsDevice.Viewport.Width - gap * 8, band_height*4, gap*8, 10), Color.White);
             }
             else
             {
