@@ -35,7 +35,7 @@ namespace RhythmRemote
         /// The value is in 100 ns ticks, so 10000 ticks means a 1 ms pause between sends. A "rate"
         /// message replaces it with a raw tick count, so "rate,50000" gives 5 ms.
         /// </summary>
-        TimeSpan ts = new TimeSpan(10000);
+        TimeSpan ts = new TimeSpan(TimeSpan.TicksPerMillisecond);
         Vibrator vibrator = (Vibrator)Game.Activity.GetSystemService(Context.VibratorService);
 
         bool running = true;

@@ -66,7 +66,7 @@ namespace RhythmRemote
         /// Poll interval in ticks; 10000 ticks is 1 ms. The sender can change it with a "rate"
         /// message.
         /// </summary>
-        TimeSpan ts = new TimeSpan(10000);
+        TimeSpan ts = new TimeSpan(TimeSpan.TicksPerMillisecond);
         bool eventbased;
         List<Drawcall> drawcalls = new List<Drawcall>();
         /// <summary>
