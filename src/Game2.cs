@@ -318,8 +318,6 @@ GraphicsDevice,
             GraphicsDevice.Clear(Color.Black);
 
 
-            int halfViewportHeight = GraphicsDevice.Viewport.Height / 2;
-
             spriteBatch.Begin();
             spriteBatch.Draw(
               _backBuffer,
